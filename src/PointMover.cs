@@ -288,3 +288,10 @@ public class PointMover : MonoBehaviour
         }
     }
 }
+
+public enum MovementMode
+{
+    Once,
+    PingPong,
+    Loop
+}
