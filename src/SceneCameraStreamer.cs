@@ -48,8 +48,8 @@ public class SceneCameraStreamer : MonoBehaviour
         if (streamingCoroutine != null)
             StopCoroutine(streamingCoroutine);
 
-        streamingCoroutine = StartCoroutine(StreamVideo());
         enableStreaming = true;
+        streamingCoroutine = StartCoroutine(StreamVideo());
     }
 
     public void StopStreaming()
