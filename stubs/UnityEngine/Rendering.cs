@@ -66,9 +66,10 @@ namespace UnityEngine
 
         internal void Fill(Color color)
         {
+            color.a = opaque ? 1f : color.a;
             for (int i = 0; i < pixels.Length; i++)
             {
-                Write(i, color);
+                pixels[i] = color;
             }
         }
     }
@@ -156,7 +157,7 @@ namespace UnityEngine
 
         private static byte Byte(float channel)
         {
-            return (byte)Math.Round(Mathf.Clamp(channel, 0f, 1f) * 255f);
+            return (byte)(Mathf.Clamp(channel, 0f, 1f) * 255f + 0.5f);
         }
     }
 
