@@ -7,11 +7,28 @@ using System.Threading;
 using UnityEngine;
 
 /// <summary>
-/// Runs a scene on the stand-in's frame loop, 0.02 s a frame, and quits the player at the end so
-/// that the scene's ports are released.
+/// Starts the arena as the program does and runs it on the stand-in's frame loop, 0.02 s a frame;
+/// quits the player at the end so that the arena's ports are released.
 /// </summary>
-public abstract class SceneTest : IDisposable
+public abstract class ArenaTest : IDisposable
 {
+    private readonly TextWriter console = Console.Out;
+    private readonly StringWriter log = new StringWriter();
+    private readonly TextWriter logWriter;
+
+    protected ArenaTest()
+    {
+        logWriter = TextWriter.Synchronized(log);
+        Console.SetOut(logWriter);
+        Player.Begin(("Arena", Arena.Build));
+        Player.Frame(0.02f);
+    }
+
+    protected static T Part<T>(string name) where T : Component
+    {
+        return Player.Find(name).GetComponent<T>();
+    }
+
     protected static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
@@ -52,26 +69,36 @@ public abstract class SceneTest : IDisposable
         }
     }
 
-    /// <summary>What the scripts logged while the action ran.</summary>
-    protected static string Log(Action action)
+    /// <summary>Waits, with no frames run, for a script's thread, for five seconds at most.</summary>
+    protected static bool Wait(Func<bool> condition)
     {
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
+        var clock = Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < 5)
         {
-            action();
+            Thread.Sleep(2);
         }
-        finally
+        return condition();
+    }
+
+    /// <summary>What the scripts and the console have printed so far in this test.</summary>
+    protected string Log
+    {
+        get
         {
-            Console.SetOut(console);
+            lock (logWriter)
+            {
+                return log.ToString();
+            }
         }
-        return log.ToString();
     }
 
     public void Dispose()
     {
-        Application.Quit();
-        Player.Frame(0.02f);
+        if (Player.isRunning)
+        {
+            Application.Quit();
+            Player.Frame(0.02f);
+        }
+        Console.SetOut(console);
     }
 }
