@@ -266,7 +266,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>click, pick, select, menu and show.</summary>
+        /// <summary>click, pick, select, menu and show; each prints its result.</summary>
         private static void Execute(string line)
         {
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
@@ -285,6 +285,7 @@ namespace UnityEngine
                 Console.WriteLine($"Usage: click NAME | pick NAME N | select NAME | menu NAME ITEM | show (no object '{(words.Length > 1 ? words[1] : "")}')");
                 return;
             }
+            List<string> before = objects.Select(Describe).ToList();
             try
             {
                 switch (words[0])
@@ -307,6 +308,7 @@ namespace UnityEngine
                             {
                                 item.Invoke(behaviour, null);
                                 Invoke(behaviour, "OnValidate");
+                                Console.WriteLine($"{target.name}: {behaviour.GetType().Name}.{item.Name} ran, then OnValidate");
                             }
                         }
                         break;
@@ -319,6 +321,8 @@ namespace UnityEngine
             {
                 Debug.LogError(e is TargetInvocationException ? e.InnerException : e);
             }
+            // The result: each object whose state the command changed.
+            objects.Select(Describe).Except(before).ToList().ForEach(Console.WriteLine);
         }
 
         private static string Describe(GameObject obj)
