@@ -76,7 +76,7 @@ namespace UnityEngine
             double last = 0;
             while (isRunning)
             {
-                Thread.Sleep(16);
+                Thread.Sleep(Math.Max(0, (int)((last + 1.0 / 60 - clock.Elapsed.TotalSeconds) * 1000)));
                 double now = clock.Elapsed.TotalSeconds;
                 Frame((float)(now - last));
                 last = now;
