@@ -147,6 +147,7 @@ public class PointMover : MonoBehaviour
                     {
                         case MovementMode.Once:
                             isMoving = false;
+                            currentPointIndex = points.Count - 1;
                             break;
                         case MovementMode.PingPong:
                             isMovingForward = false;

@@ -44,6 +44,13 @@ public class MoverTests : ArenaTest
         Frames(10);
         Assert.True(Between(2, next));
         Assert.Equal(mode == MovementMode.Once, At(2));
+        if (mode == MovementMode.Once)
+        {
+            mover.ResumeMovement();
+            Frames(10);
+            Assert.True(At(2));
+            Assert.DoesNotContain("OutOfRange", Log);
+        }
         if (mode == MovementMode.PingPong)
         {
             Assert.True(Until(() => At(1)));
