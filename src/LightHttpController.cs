@@ -68,6 +68,8 @@ public class LightHttpController : MonoBehaviour
         listener = new HttpListener();
         listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         listener.AuthenticationSchemes = AuthenticationSchemes.Anonymous;
+        // A client that hangs up before its answer is written must not end HandleRequests.
+        listener.IgnoreWriteExceptions = true;
         listener.Start();
 
         listenerThread = new Thread(HandleRequests);

@@ -14,7 +14,8 @@ public abstract class ArenaTest : IDisposable
 {
     private readonly TextWriter console = Console.Out;
     private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter logWriter;
+    /// <summary>Held by a test, it stops every thread at its next log line.</summary>
+    protected readonly TextWriter logWriter;
 
     protected ArenaTest()
     {

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -65,6 +68,26 @@ public class LightTests : ArenaTest
         Assert.True(Until(() => Lights("HttpLight", 7).All(l => l.color.Equals(Color.white))));
         Http("GET", "/anything");
         Assert.True(Until(() => Lights("HttpLight", 7).All(l => l.color.Equals(Color.green))));
+    }
+
+    [Fact]
+    public void HttpServerOutlivesAClientThatHangsUpBeforeItsAnswer()
+    {
+        using (var client = new TcpClient("127.0.0.1", 12000))
+        {
+            // The server stops at its first log line, the request read, until the log is free.
+            lock (logWriter)
+            {
+                byte[] request = Encoding.ASCII.GetBytes("GET /red HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+                client.GetStream().Write(request, 0, request.Length);
+                Thread.Sleep(200);
+                // Closing with no linger resets the connection.
+                client.LingerState = new LingerOption(true, 0);
+                client.Close();
+                Thread.Sleep(100);
+            }
+        }
+        Assert.Equal((200, "{\"status\": \"OK\"}"), Http("GET", "/white"));
     }
 
     [Fact]
