@@ -166,7 +166,7 @@ public class UDPLightControllerMod : MonoBehaviour
             else
             {
                 int s = LightMode % 10;
-                if (s >= 0 && s < colors.Count)
+                if (pointLights[counter] != null && s >= 0 && s < colors.Count)
                 {
                     pointLights[counter].color = colors[s];
                 }

@@ -147,6 +147,13 @@ public class LightTests : ArenaTest
     }
 
     [Fact]
+    public void AnUnassignedLampSlotLeavesTheOthersWorking()
+    {
+        Part<UDPLightControllerMod>("Lamps").pointLights[0] = null;
+        Assert.True(Until(() => Part<Light>("Lamp1").color.Equals(Color.red), 12005, "{\"m1\": 1}"));
+    }
+
+    [Fact]
     public void BarrelLightBlinksWhileGlitchingElseStaysOn()
     {
         Light barrel = Part<Light>("BarrelLight");
