@@ -165,7 +165,9 @@ public class StickySphereController : MonoBehaviour
         obj.SetParent(transform);
 
         // Отключаем физику
-        obj.GetComponent<Rigidbody>().isKinematic = true;
+        Rigidbody body = obj.GetComponent<Rigidbody>();
+        if (body != null)
+            body.isKinematic = true;
     }
 
     void ReleaseAllObjects()
@@ -179,7 +181,9 @@ public class StickySphereController : MonoBehaviour
                     // Restoring the parent before clearing isKinematic hands the object back to
                     // physics in its original hierarchy.
                     obj.SetParent(originalParent);
-                    obj.GetComponent<Rigidbody>().isKinematic = false;
+                    Rigidbody body = obj.GetComponent<Rigidbody>();
+                    if (body != null)
+                        body.isKinematic = false;
                 }
                 else
                 {

@@ -42,15 +42,23 @@ public class StickyTests : ArenaTest
         loose.transform.position = new Vector3(1.6f, 0.05f, 1.8f);
         loose.AddComponent<SphereCollider>().radius = 0.05f;
         loose.AddComponent<Rigidbody>();
+        var tray = new GameObject("Tray");
+        tray.tag = "Sticky";
+        tray.transform.position = new Vector3(1.6f, 0.05f, 1.4f);
+        tray.AddComponent<SphereCollider>().radius = 0.05f;
 
         sticky.ProcessUDPCommand("{\"enable\": 1}");
         Frames(1);
         Assert.True(Held(cubeA) && Held(cubeB));
         Assert.Null(loose.transform.parent);
+        Assert.Equal(robot, tray.transform.parent);
 
         sticky.ProcessUDPCommand("{\"enable\": 0}");
+        Frames(1);
         Assert.Equal(shelf.transform, cubeB.parent);
         Assert.Null(cubeA.parent);
+        Assert.Null(tray.transform.parent);
+        Assert.DoesNotContain("Object reference", Log);
     }
 
     [Fact]
