@@ -242,4 +242,9 @@ public class StickySphereController : MonoBehaviour
             receiveThread.Join();
         }
     }
+
+    void OnDestroy()
+    {
+        OnApplicationQuit();
+    }
 }

@@ -97,4 +97,9 @@ public class UdpBarrierListener : MonoBehaviour
             receiveThread.Join();
         }
     }
+
+    void OnDestroy()
+    {
+        OnApplicationQuit();
+    }
 }

@@ -197,4 +197,9 @@ public class UDPLightController : MonoBehaviour
             receiveThread.Join();
         }
     }
+
+    void OnDestroy()
+    {
+        OnApplicationQuit();
+    }
 }

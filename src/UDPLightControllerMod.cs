@@ -226,4 +226,9 @@ public class UDPLightControllerMod : MonoBehaviour
             receiveThread.Join();
         }
     }
+
+    void OnDestroy()
+    {
+        OnApplicationQuit();
+    }
 }

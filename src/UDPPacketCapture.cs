@@ -57,8 +57,9 @@ public class UDPPacketCapture : MonoBehaviour
         finally
         {
             // Receiving is re-armed even after an error, so one bad datagram does not end
-            // listening.
-            udpClient.BeginReceive(ReceiveCallback, null);
+            // listening; once the client is closed it is not.
+            if (udpClient.Client != null)
+                udpClient.BeginReceive(ReceiveCallback, null);
         }
     }
 
@@ -89,5 +90,10 @@ public class UDPPacketCapture : MonoBehaviour
     private void OnApplicationQuit()
     {
         udpClient.Close();
+    }
+
+    private void OnDestroy()
+    {
+        OnApplicationQuit();
     }
 }

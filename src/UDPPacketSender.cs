@@ -83,4 +83,9 @@ public class UDPPacketSender : MonoBehaviour
         udpClient.Close();
         udpClient1.Close();
     }
+
+    void OnDestroy()
+    {
+        OnApplicationQuit();
+    }
 }

@@ -99,4 +99,9 @@ public class UdpRestartListener : MonoBehaviour
             receiveThread.Join();
         }
     }
+
+    void OnDestroy()
+    {
+        OnApplicationQuit();
+    }
 }

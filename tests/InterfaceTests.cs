@@ -1,5 +1,8 @@
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -40,9 +43,18 @@ public class InterfaceTests : ArenaTest
         Transform robot = Part<Transform>("Robot");
         robot.position = new Vector3(3f, 0.05f, 3f);
         Assert.True(Until(() => Part<HingeJoint>("Barrier2").motor.targetVelocity == 90f, 15001, "{\"barrier\":1}"));
+        Component[] listeners = { Part<UDPPacketCapture>("Robot"), Part<UDPPacketSender>("Robot"), Part<StickySphereController>("Robot"),
+            Part<UDPLightController>("PaletteLights"), Part<UDPLightControllerMod>("Lamps"), Part<UdpBarrierListener>("Barrier2"),
+            Part<UdpRestartListener>("RestartListener") };
 
         Assert.True(Until(() => Player.Find("Robot").transform != robot, 13000, "{\"restart\": 1}"));
         Assert.Equal(new Vector3(1.6f, 0.05f, 1.6f), Player.Find("Robot").transform.position);
+        // The old scene's sockets are closed and its receive threads have ended.
+        object[] held = listeners.SelectMany(l => l.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+            .Select(f => f.GetValue(l))).Where(h => h is UdpClient || h is Thread).ToArray();
+        Assert.Equal(13, held.Length);
+        Assert.All(held.OfType<UdpClient>(), c => Assert.Null(c.Client));
+        Assert.All(held.OfType<Thread>(), t => Assert.False(t.IsAlive));
         Frames(1);
         Assert.Equal(-90f, Part<HingeJoint>("Barrier2").motor.targetVelocity);
     }
