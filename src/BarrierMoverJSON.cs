@@ -115,13 +115,12 @@ public class BarrierMoverJSON : MonoBehaviour
             }
             receiveThread = null;
         }
-        // Throws if the UDP client failed to open in Start.
-        udpClient.Close();
+        udpClient?.Close();
     }
 
     void OnApplicationQuit()
     {
         threadRunning = false;
-        udpClient.Close();
+        udpClient?.Close();
     }
 }

@@ -114,12 +114,12 @@ public class UdpJsonRotator : MonoBehaviour
             }
             receiveThread = null;
         }
-        udpClient.Close();
+        udpClient?.Close();
     }
 
     void OnApplicationQuit()
     {
         threadRunning = false;
-        udpClient.Close();
+        udpClient?.Close();
     }
 }
