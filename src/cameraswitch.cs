@@ -43,10 +43,10 @@ public class cameraswitch : MonoBehaviour
         cam4.enabled = false;
         cam5.enabled = false;
         values = new Camera[] { cam1, cam2, cam3, cam4, cam5, cam6 };
-        gameObject.GetComponent<Button>().onClick.AddListener(switchFunciton);
+        gameObject.GetComponent<Button>().onClick.AddListener(switchFunction);
     }
 
-    void switchFunciton()
+    void switchFunction()
     {
         // Disable before advancing, since GetNext changes which camera GetCurrent returns.
         GetCurrent().enabled = false;

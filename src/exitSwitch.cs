@@ -8,10 +8,10 @@ public class exitSwitch : MonoBehaviour
 {
     void Start()
     {
-        gameObject.GetComponent<Button>().onClick.AddListener(switchFunciton);
+        gameObject.GetComponent<Button>().onClick.AddListener(switchFunction);
     }
 
-    void switchFunciton()
+    void switchFunction()
     {
         Application.Quit();
     }

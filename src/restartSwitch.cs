@@ -8,9 +8,9 @@ public class restartSwitch : MonoBehaviour
     {
         // Needs a Button on the same GameObject. The button loads build index 0, not the current
         // scene.
-        GetComponent<Button>().onClick.AddListener(baz);
+        GetComponent<Button>().onClick.AddListener(switchFunction);
     }
-    void baz()
+    void switchFunction()
     {
         SceneManager.LoadScene(0);
     }
