@@ -15,7 +15,7 @@ public class UdpBarrierListener : MonoBehaviour
     [SerializeField] public int port = 15000;
     // struct to marshall JSON with statuses
     [Serializable]
-    public class RestartCommand
+    public class BarrierCommand
     {
         public int barrier;
     }
@@ -66,11 +66,11 @@ public class UdpBarrierListener : MonoBehaviour
                 IPEndPoint anyIP = new IPEndPoint(IPAddress.Any, 0);
                 byte[] data = udpClient.Receive(ref anyIP);
                 string message = Encoding.UTF8.GetString(data);
-                RestartCommand restart = JsonUtility.FromJson<RestartCommand>(message);
+                BarrierCommand command = JsonUtility.FromJson<BarrierCommand>(message);
 
-                if (restart != null)
+                if (command != null)
                 {
-                    condition = restart.barrier;
+                    condition = command.barrier;
                 }
             }
             catch (ObjectDisposedException)
