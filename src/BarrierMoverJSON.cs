@@ -92,11 +92,11 @@ public class BarrierMoverJSON : MonoBehaviour
         // Zero drives the motor at -90 degrees per second; any other value drives it at +90.
         if(command == 0)
         {
-            motor.targetVelocity = -90f;
+            motor.targetVelocity = -rotationSpeed;
         }
         else
         {
-            motor.targetVelocity = 90f;
+            motor.targetVelocity = rotationSpeed;
         }
         joint.motor = motor;
     }
