@@ -41,7 +41,7 @@ public class UDPLightController : MonoBehaviour
     bool is_glitch = false;
     int currentColor = 0;
     float timer = 0.0f;
-    bool sost = false;
+    bool violetNext = false;
     float delta = 1.0f;
     /// <summary>
     /// Palette indices run from 0 to 5. A "c" outside this range leaves the light colours as they
@@ -123,29 +123,28 @@ public class UDPLightController : MonoBehaviour
             timer += Time.deltaTime;
             if (timer > delta)
             {
-                // Ticks alternate through sost. One tick shows violet (index 5) and the next shows
-                // the commanded colour.
-                int s = 5;
+                // Ticks alternate through violetNext. One tick shows violet (index 5) and the next
+                // shows the commanded colour.
+                int colorIndex = 5;
 
-                if (sost == false)
-                    s = currentColor;
-                sost = !sost;
-                // Each tick draws the length of the next one uniformly from 0.3 to 3 seconds.
-                float c = UnityEngine.Random.Range(0.3f, 3f);
+                if (violetNext == false)
+                    colorIndex = currentColor;
+                violetNext = !violetNext;
                 for (int i = 0; i < pointLights.Length; i++)
                 {
-                    if (pointLights[i] != null && s >= 0 && s < colors.Count)
+                    if (pointLights[i] != null && colorIndex >= 0 && colorIndex < colors.Count)
                     {
-                        pointLights[i].color = colors[s];
+                        pointLights[i].color = colors[colorIndex];
                     }
                 }
-                delta = c;
+                // Each tick draws the length of the next one uniformly from 0.3 to 3 seconds.
+                delta = UnityEngine.Random.Range(0.3f, 3f);
                 timer = 0f;
                 return;
 
             }
         }
-        else if (currentColor >= 0 && currentColor < 6)
+        else if (currentColor >= 0 && currentColor < colors.Count)
         {
             // Outside glitch mode the colour is rewritten every frame, so the lights end on the
             // commanded colour when glitching stops.

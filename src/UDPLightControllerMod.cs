@@ -52,13 +52,13 @@ public class UDPLightControllerMod : MonoBehaviour
     /// One phase flag is shared by all lamps, so each flickering lamp's tick also flips the phase
     /// seen by the others.
     /// </summary>
-    bool sost = false;
+    bool violetNext = false;
     List<Color> colors = new List<Color>((new Color[] { Color.white, Color.red, Color.green, Color.yellow, Color.blue, Color.violet }));
 
     /// <summary>
     /// Mode i drives pointLights[i], so Update expects at least four entries in pointLights.
     /// </summary>
-    List<int> mat = new List<int>((new int[]{ 0, 0, 0, 0 }));
+    List<int> lampModes = new List<int>((new int[]{ 0, 0, 0, 0 }));
     /// <summary>
     /// Slots 0 to 3 time the lamps and slot 4 times the barrel light. Lamp intervals start at 0, so
     /// flicker begins on the first frame. The barrel interval stays at 0.5 s.
@@ -134,30 +134,28 @@ public class UDPLightControllerMod : MonoBehaviour
 
        
         int counter = 0;
-        foreach (int LightMode in mat)
+        foreach (int lightMode in lampModes)
         {
-            int gl = LightMode / 20;
-            if (gl > 0)
+            if (lightMode / 20 > 0)
             {
                 timers[counter] += Time.deltaTime;
                 if (timers[counter] > deltas[counter])
                 {
-                    int s = 5;
+                    int colorIndex = 5;
 
-                    if (sost == false)
-                        s = LightMode % 10;
-                    sost = !sost;
-                    float c = UnityEngine.Random.Range(0.3f, 3f);
+                    if (violetNext == false)
+                        colorIndex = lightMode % 10;
+                    violetNext = !violetNext;
 
                    
                         // The null and range checks also skip negative modes, because % keeps the
                         // sign.
-                        if (pointLights[counter] != null && s >= 0 && s < colors.Count)
+                        if (pointLights[counter] != null && colorIndex >= 0 && colorIndex < colors.Count)
                         {
-                            pointLights[counter].color = colors[s];
+                            pointLights[counter].color = colors[colorIndex];
                         }
                    
-                    deltas[counter] = c;
+                    deltas[counter] = UnityEngine.Random.Range(0.3f, 3f);
                     timers[counter] = 0f;
                     
 
@@ -165,10 +163,10 @@ public class UDPLightControllerMod : MonoBehaviour
             }
             else
             {
-                int s = LightMode % 10;
-                if (pointLights[counter] != null && s >= 0 && s < colors.Count)
+                int colorIndex = lightMode % 10;
+                if (pointLights[counter] != null && colorIndex >= 0 && colorIndex < colors.Count)
                 {
-                    pointLights[counter].color = colors[s];
+                    pointLights[counter].color = colors[colorIndex];
                 }
             }
             counter += 1;
@@ -201,10 +199,10 @@ public class UDPLightControllerMod : MonoBehaviour
            
             // Every packet replaces all four modes. Omitted fields become 0, which is steady
             // white.
-            mat[0] = command.m0;
-            mat[1] = command.m1;
-            mat[2] = command.m2;
-            mat[3] = command.m3;
+            lampModes[0] = command.m0;
+            lampModes[1] = command.m1;
+            lampModes[2] = command.m2;
+            lampModes[3] = command.m3;
             barrel_glitch = command.barrel_glitch;
         }
         catch (Exception e)
