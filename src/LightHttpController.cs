@@ -128,7 +128,7 @@ public class LightHttpController : MonoBehaviour
             // through this flag.
             lightUpdate = false;
 
-            var json = $"{{\"status\": \"OK\"}}"; ;
+            var json = $"{{\"status\": \"OK\"}}";
             SendJsonResponse(response, json);
         }
         else

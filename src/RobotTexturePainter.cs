@@ -103,10 +103,8 @@ public class RobotTexturePainter : MonoBehaviour
                 {
                     if (Vector2.Distance(new Vector2(x, y), position) <= brushRadius)
                     {
-                        float alpha = 1f;
-
                         Color paint = paintColor;
-                        paint.a = alpha;
+                        paint.a = 1f;
 
                         // Blend with existing paint
                         Color existing = paintTexture.GetPixel(x, y);

@@ -15,7 +15,7 @@ public class StickySphereController : MonoBehaviour
 {
     [Header("Sticky Sphere Settings")]
     public Vector3 sphereCenterOffset = Vector3.zero;
-    public Boolean isEnabled = false;
+    public bool isEnabled = false;
     public float sphereRadius = 5f;
     public string filterTag = "Sticky";
 
